@@ -38,7 +38,7 @@ namespace VLC_COM
         public static extern void libvlc_release(IntPtr libvlc_instance);
 
         [DllImport("libvlc", CallingConvention = CallingConvention.StdCall,ExactSpelling = true), SuppressUnmanagedCodeSecurity]
-        public static extern string libvlc_get_version();
+        public static extern IntPtr libvlc_get_version();
         /// <summary>
         /// Private raw-pointer forms; the public string overloads below encode the text as
         /// NUL-terminated UTF-8 before calling these.
@@ -112,7 +112,7 @@ namespace VLC_COM
         [DllImport("libvlc", CallingConvention = CallingConvention.StdCall, ExactSpelling = true), SuppressUnmanagedCodeSecurity]
         public static extern void libvlc_set_fullscreen(IntPtr libvlc_media_player, int isFullScreen);
         [DllImport("libvlc", CallingConvention = CallingConvention.StdCall, ExactSpelling = true), SuppressUnmanagedCodeSecurity]
-        public static extern int libvlc_media_list_player_get_state(IntPtr libvlc_media_player);
+        public static extern int libvlc_media_player_get_state(IntPtr libvlc_media_player);
 
         /// <summary>
         /// 循环播放
@@ -136,7 +136,7 @@ namespace VLC_COM
         public static extern int libvlc_video_get_height(IntPtr libvlc_media_player);
         #endregion
         [DllImport("libvlc", CallingConvention = CallingConvention.StdCall, ExactSpelling = true), SuppressUnmanagedCodeSecurity]
-        public static extern int libvlc_media_list_player_is_playing(IntPtr libvlc_media_player);
+        public static extern int libvlc_media_player_is_playing(IntPtr libvlc_media_player);
 
         [DllImport("libvlc", CallingConvention = CallingConvention.StdCall, ExactSpelling = true), SuppressUnmanagedCodeSecurity]
         public static extern void libvlc_video_set_aspect_ratio(IntPtr libvlc_media_player, string mode);

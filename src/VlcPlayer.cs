@@ -139,7 +139,7 @@ namespace VLC_COM
                     }
                     if (libvlc_media_player_ != IntPtr.Zero)
                     {
-                        LibVlcAPI.libvlc_media_release(libvlc_media_player_);
+                        LibVlcAPI.libvlc_media_player_release(libvlc_media_player_);
                     }
 
                     //新建vlc实例
@@ -473,7 +473,7 @@ namespace VLC_COM
             string Version_ = "";
             try
             {
-                Version_ = LibVlcAPI.libvlc_get_version();
+                Version_ = Marshal.PtrToStringAnsi(LibVlcAPI.libvlc_get_version());
             }
             catch (Exception ex)
             {
@@ -494,13 +494,12 @@ namespace VLC_COM
 
             try
             {
-                // This passes a media player handle to a list-player function. Whatever it returns
-                // is passed through unchanged.
-                state = LibVlcAPI.libvlc_media_list_player_get_state(libvlc_media_player_);
+                // Whatever it returns is passed through unchanged.
+                state = LibVlcAPI.libvlc_media_player_get_state(libvlc_media_player_);
             }
             catch (Exception ex)
             {
-                msg = string.Format("错误信息：GetState`libvlc_media_list_player_get_state {0}。", ex.Message);
+                msg = string.Format("错误信息：GetState`libvlc_media_player_get_state {0}。", ex.Message);
                 return state;
             }
             msg = string.Format("GetState State={0}", state);
@@ -514,19 +513,9 @@ namespace VLC_COM
         {
             msg = "";
             bool loop = false;
-            string medianame = "";
 
-            try
-            {
-                // An empty media name is passed, so the result depends on libVLC accepting it. A
-                // return of 1 is read as success.
-                loop = (LibVlcAPI.libvlc_vlm_set_loop(libvlc_media_player_, medianame, 1) == 1);
-            }
-            catch (Exception ex)
-            {
-                msg = string.Format("错误信息：SetLoop`libvlc_vlm_set_loop {0}。", ex.Message);
-                return loop;
-            }
+            // Loops by the replay timer, as SetAutoPlay does.
+            loop = SetAutoPlay(true, ref msg);
             msg = string.Format("SetLoop Loop={0}", loop);
             return loop;
         }
@@ -582,11 +571,11 @@ namespace VLC_COM
             bool isplaying = false;
             try
             {
-                isplaying = (LibVlcAPI.libvlc_media_list_player_is_playing(libvlc_media_player_) == 1);
+                isplaying = (LibVlcAPI.libvlc_media_player_is_playing(libvlc_media_player_) == 1);
             }
             catch (Exception ex)
             {
-                msg = string.Format("错误信息：IsPlayIng`libvlc_media_list_player_is_playing {0}。", ex.Message);
+                msg = string.Format("错误信息：IsPlayIng`libvlc_media_player_is_playing {0}。", ex.Message);
                 return isplaying;
             }
 
@@ -603,8 +592,7 @@ namespace VLC_COM
                 try
                 {
                     // This reads back the media set by the last PlayFile, so Play works as a
-                    // restart of that file. The duration call below still runs when the media is
-                    // zero.
+                    // restart of that file.
                     IntPtr pp_media = LibVlcAPI.libvlc_media_player_get_media(libvlc_media_player_);
                     try
                     {
@@ -614,7 +602,10 @@ namespace VLC_COM
                         }
                         try
                         {
-                            this.duration_ = LibVlcAPI.libvlc_media_get_duration(pp_media);
+                            if (pp_media != IntPtr.Zero)
+                            {
+                                this.duration_ = LibVlcAPI.libvlc_media_get_duration(pp_media);
+                            }
                             if (duration_ > 0.0f)
                             {
                                 if (iB_AutoPlay)
