@@ -57,6 +57,7 @@ namespace VLC_COM.Tests
             VlcPlayer player = Playing();
             Assert.True(player.Pause(ref msg));
             Assert.True(Media.WaitFor(() => player.GetState(ref msg) == 4));
+            Assert.False(player.IsPlayIng(ref msg));
             player.Pause(ref msg);
             Assert.True(Media.WaitFor(() => player.GetState(ref msg) == 3));
             Assert.True(player.Stop(ref msg));
@@ -95,15 +96,11 @@ namespace VLC_COM.Tests
         }
 
         [Fact]
-        public void GetStateAndIsPlayIng_FollowPlayPauseAndTheEnd()
+        public void GetStateAndIsPlayIng_FollowPlayAndTheEnd()
         {
             VlcPlayer player = Playing();
             Assert.True(player.IsPlayIng(ref msg));
             Assert.Equal("IsPlayIng PlayIng=True", msg);
-            player.Pause(ref msg);
-            Assert.True(Media.WaitFor(() => player.GetState(ref msg) == 4));
-            Assert.False(player.IsPlayIng(ref msg));
-            player.Pause(ref msg);
             Assert.True(Media.WaitFor(() => player.GetState(ref msg) == 6, 8000));
             Assert.False(player.IsPlayIng(ref msg));
         }
