@@ -174,9 +174,8 @@ namespace VLC_COM
 			}
             finally
             {
-				// Slots past the last argument are IntPtr.Zero and are skipped, so only the
-				// strings allocated above are freed.
-				for (var i = 0; i < arguments.Length + 1; i++)
+				// Only the strings allocated above are freed.
+				for (var i = 0; i < arguments.Length; i++)
 				{
 					if (marshalledArgument.pointers[i] != IntPtr.Zero)
 					{

@@ -16,7 +16,7 @@ namespace VLC_COM
     public class VlcPlayer : IVlcPlayer
     {
         #region 定义变量
-        private Timer TimeLoop;
+        private Timer TimeLoop = new Timer();
         private IntPtr libvlc_instance_ = IntPtr.Zero;
         private IntPtr libvlc_media_player_ = IntPtr.Zero;
         /// <summary>
@@ -53,8 +53,7 @@ namespace VLC_COM
         public VlcPlayer()
         {
             // A failure here is shown in a message box and swallowed, so the object can exist with
-            // no log file and a null timer. Later calls to Stop, Pause or PlayFile would then
-            // throw.
+            // no log file and a timer that never ticks.
             try
             {
                 // The log folder comes from the current directory of the process, not from where
@@ -72,7 +71,6 @@ namespace VLC_COM
 
                 // This is a Windows Forms timer, so Tick runs on the thread that owns the message
                 // loop. The host must pump messages or auto-replay never fires.
-                TimeLoop = new Timer();
                 TimeLoop.Tick += TimeLoop_Tick;
                 TimeLoop.Enabled = false;
 
@@ -605,6 +603,7 @@ namespace VLC_COM
                             if (pp_media != IntPtr.Zero)
                             {
                                 this.duration_ = LibVlcAPI.libvlc_media_get_duration(pp_media);
+                                LibVlcAPI.libvlc_media_release(pp_media);
                             }
                             if (duration_ > 0.0f)
                             {
@@ -639,9 +638,8 @@ namespace VLC_COM
                 msg = string.Format("错误信息：Play`libvlc_media_player_play {0}。", ex.Message);
                 return false;
             }
-            // The timer is started again even when no positive duration was read above. In that
-            // case it keeps whatever interval was last set.
-            if (iB_AutoPlay)
+            // The timer is started again only when a positive duration was read above.
+            if (iB_AutoPlay && duration_ > 0.0f)
             {
                 TimeLoop.Start();
             }
@@ -711,6 +709,7 @@ namespace VLC_COM
                         {
                             // The value is in milliseconds and does not update duration_.
                             dTime = LibVlcAPI.libvlc_media_get_duration(pp_media);
+                            LibVlcAPI.libvlc_media_release(pp_media);
                         }
                         catch (Exception ex)
                         {

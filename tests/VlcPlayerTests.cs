@@ -145,6 +145,19 @@ namespace VLC_COM.Tests
         }
 
         [Fact]
+        public void AutoPlay_DoesNotReplayAFileWithNoDuration()
+        {
+            VlcPlayer player = NewPlayer();
+            player.SetAutoPlay(true, ref msg);
+            long start = Media.LogLength();
+            Assert.True(player.PlayFile(Path.Combine(Path.GetTempPath(), "no_such_clip.y4m"), ref msg));
+            Assert.True(player.Play(ref msg));
+            Assert.False(Media.WaitFor(() => Media.LogSince(start).Contains(" Stop"), 500));
+            player.SetAutoPlay(false, ref msg);
+            player.Stop(ref msg);
+        }
+
+        [Fact]
         public void Version_GivesLibVlcsVersion()
         {
             Assert.StartsWith("3.", NewPlayer().Version(ref msg));
@@ -160,6 +173,25 @@ namespace VLC_COM.Tests
             start = Media.LogLength();
             Assert.False(player.SetLog(""));
             Assert.Equal(start, Media.LogLength());
+
+            // A file named log leaves no room for the folder: the box is closed, the player still stops.
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vlc_com_nolog")).FullName;
+            File.WriteAllText(Path.Combine(dir, "log"), "");
+            string cwd = Environment.CurrentDirectory;
+            var close = new Timer { Interval = 200 };
+            close.Tick += (sender, e) => { foreach (Form box in Application.OpenForms) { box.Close(); break; } };
+            close.Start();
+            try
+            {
+                Environment.CurrentDirectory = dir;
+                player = new VlcPlayer();
+            }
+            finally
+            {
+                close.Stop();
+                Environment.CurrentDirectory = cwd;
+            }
+            Assert.True(player.Stop(ref msg));
         }
     }
 }
