@@ -77,10 +77,10 @@ namespace VLC_COM
         [DllImport("libvlc", CallingConvention = CallingConvention.StdCall,ExactSpelling = true), SuppressUnmanagedCodeSecurity]
         public static extern void libvlc_media_player_stop(IntPtr libvlc_mediaplayer);
 
-        [System.Runtime.InteropServices.DllImport("libvlc", CallingConvention = CallingConvention.StdCall,ExactSpelling = true), SuppressUnmanagedCodeSecurity]
+        [DllImport("libvlc", CallingConvention = CallingConvention.StdCall,ExactSpelling = true), SuppressUnmanagedCodeSecurity]
         public static extern void libvlc_media_parse(IntPtr libvlc_media);
 
-        [System.Runtime.InteropServices.DllImport("libvlc", CallingConvention = CallingConvention.StdCall,ExactSpelling = true), SuppressUnmanagedCodeSecurity]
+        [DllImport("libvlc", CallingConvention = CallingConvention.StdCall,ExactSpelling = true), SuppressUnmanagedCodeSecurity]
         public static extern long libvlc_media_get_duration(IntPtr libvlc_media);
 
         /// <summary>

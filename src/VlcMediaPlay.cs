@@ -73,7 +73,7 @@ namespace VLC_COM
             // WS_VISIBLE only. That drops the border and caption, leaving a plain child area
             // positioned in client coordinates.
             SetParent((int)iUc_Vlc.Handle, _handle);
-            SetWindowLong((int)iUc_Vlc.Handle, GWL_STYLE, (int)WS_VISIBLE);
+            SetWindowLong((int)iUc_Vlc.Handle, GWL_STYLE, WS_VISIBLE);
             MoveWindow((int)iUc_Vlc.Handle, _left, _top, _width, _height, true);
 
             // The hwnd is handed to libVLC only after reparenting and moving, so video renders

@@ -510,10 +510,9 @@ namespace VLC_COM
         public bool SetLoop(ref string msg)
         {
             msg = "";
-            bool loop = false;
 
             // Loops by the replay timer, as SetAutoPlay does.
-            loop = SetAutoPlay(true, ref msg);
+            bool loop = SetAutoPlay(true, ref msg);
             msg = string.Format("SetLoop Loop={0}", loop);
             return loop;
         }
@@ -602,7 +601,7 @@ namespace VLC_COM
                         {
                             if (pp_media != IntPtr.Zero)
                             {
-                                this.duration_ = LibVlcAPI.libvlc_media_get_duration(pp_media);
+                                duration_ = LibVlcAPI.libvlc_media_get_duration(pp_media);
                                 LibVlcAPI.libvlc_media_release(pp_media);
                             }
                             if (duration_ > 0.0f)
