@@ -590,19 +590,19 @@ namespace VLC_COM
                 {
                     // This reads back the media set by the last PlayFile, so Play works as a
                     // restart of that file.
-                    IntPtr pp_media = LibVlcAPI.libvlc_media_player_get_media(libvlc_media_player_);
+                    IntPtr media = LibVlcAPI.libvlc_media_player_get_media(libvlc_media_player_);
                     try
                     {
-                        if (pp_media != IntPtr.Zero)
+                        if (media != IntPtr.Zero)
                         {
-                            LibVlcAPI.libvlc_media_parse(pp_media);
+                            LibVlcAPI.libvlc_media_parse(media);
                         }
                         try
                         {
-                            if (pp_media != IntPtr.Zero)
+                            if (media != IntPtr.Zero)
                             {
-                                duration_ = LibVlcAPI.libvlc_media_get_duration(pp_media);
-                                LibVlcAPI.libvlc_media_release(pp_media);
+                                duration_ = LibVlcAPI.libvlc_media_get_duration(media);
+                                LibVlcAPI.libvlc_media_release(media);
                             }
                             if (duration_ > 0.0f)
                             {
@@ -698,17 +698,17 @@ namespace VLC_COM
 
             try
             {
-                IntPtr pp_media = LibVlcAPI.libvlc_media_player_get_media(libvlc_media_player_);
-                if (pp_media != IntPtr.Zero)
+                IntPtr media = LibVlcAPI.libvlc_media_player_get_media(libvlc_media_player_);
+                if (media != IntPtr.Zero)
                 {
                     try
                     {
-                        LibVlcAPI.libvlc_media_parse(pp_media);
+                        LibVlcAPI.libvlc_media_parse(media);
                         try
                         {
                             // The value is in milliseconds and does not update duration_.
-                            dTime = LibVlcAPI.libvlc_media_get_duration(pp_media);
-                            LibVlcAPI.libvlc_media_release(pp_media);
+                            dTime = LibVlcAPI.libvlc_media_get_duration(media);
+                            LibVlcAPI.libvlc_media_release(media);
                         }
                         catch (Exception ex)
                         {
